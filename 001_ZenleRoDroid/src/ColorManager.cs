@@ -1,0 +1,27 @@
+using Android.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using ZenleRo.Forms;
+
+namespace ZenleRo.Droid
+{
+	public class ColorManager : IColorManager
+	{
+		public static Window Window;
+		/// <summary>
+		/// Window must be set by MainActivity first. Status bar colouring exists only from API 21,
+		/// so older devices keep their bar unchanged.
+		/// </summary>
+		public void SetBarColor(Color c)
+		{
+			if ((int)global::Android.OS.Build.VERSION.SdkInt >= 21)
+			{
+				// The colour only shows once translucency is cleared and the window draws the
+				// system bar background itself.
+				Window.ClearFlags(WindowManagerFlags.TranslucentStatus);
+				Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
+				Window.SetStatusBarColor(c.ToAndroid());
+			}
+		}
+	}
+}
