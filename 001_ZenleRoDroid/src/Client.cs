@@ -7,6 +7,8 @@ using ZenleRo.Forms;
 using Xamarin.Auth;
 using Xamarin.Android.Net;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenleRo.Droid.Client))]
+
 namespace ZenleRo.Droid
 {
 	/// <summary>

@@ -3,6 +3,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ZenleRo.Forms;
 
+[assembly: Dependency(typeof(ZenleRo.Droid.ColorManager))]
+
 namespace ZenleRo.Droid
 {
 	public class ColorManager : IColorManager

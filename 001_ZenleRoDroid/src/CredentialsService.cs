@@ -2,6 +2,8 @@ using System.Linq;
 using Xamarin.Auth;
 using ZenleRo.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenleRo.Droid.CredentialsService))]
+
 namespace ZenleRo.Droid
 {
 	/// <summary>

@@ -8,6 +8,8 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using ZenleRo.Forms;
 
+[assembly: Dependency(typeof(ZenleRo.Droid.ExportView))]
+
 namespace ZenleRo.Droid
 {
 	public class ExportView : IExportView

@@ -1,6 +1,8 @@
 using ZenleRo.Forms;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(ZenleRo.Droid.Licenses))]
+
 namespace ZenleRo.Droid
 {
 	public class Licenses : ILicenses

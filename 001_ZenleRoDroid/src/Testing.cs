@@ -2,6 +2,8 @@ using Android.App;
 using Android.Provider;
 using ZenleRo.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenleRo.Droid.Testing))]
+
 namespace ZenleRo.Droid
 {
 	public class Testing : ITesting

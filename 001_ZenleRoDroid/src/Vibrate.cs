@@ -5,6 +5,8 @@ using Android.OS;
 using Android.App;
 using ZenleRo.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenleRo.Droid.Vibrate))]
+
 namespace ZenleRo.Droid
 {
     public class Vibrate : IVibrate

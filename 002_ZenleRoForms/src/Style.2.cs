@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace ZenleRo.Forms
 {
-    public class Style : INotifyPropertyChanged
+    public partial class Style : INotifyPropertyChanged
     {
         private Color colorBackground;
 
@@ -106,6 +106,8 @@ namespace ZenleRo.Forms
             ColorPrimary = style.ColorPrimary;
             ColorPrimaryDark = style.ColorPrimaryDark;
             ColorPrimaryLight = style.ColorPrimaryLight;
+            ColorContrastHigh = style.ColorContrastHigh;
+            ColorContrastLow = style.ColorContrastLow;
         }
     }
 }

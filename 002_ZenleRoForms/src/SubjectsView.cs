@@ -139,7 +139,7 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
                         new Label
                         {
                             Text = courses.ContainsKey(subject) ? courses[subject]?.Name : null,
-                            Style = (Style)Device.Styles.BodyStyle
+                            Style = (Xamarin.Forms.Style)Device.Styles.BodyStyle
                         },
                         1,
                         1
@@ -156,7 +156,7 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
                         new Label
                         {
                             Text = courses.ContainsKey(subject) ? courses[subject]?.Teacher : null,
-                            Style = (Style)Device.Styles.BodyStyle
+                            Style = (Xamarin.Forms.Style)Device.Styles.BodyStyle
                         },
                         3,
                         1
@@ -177,7 +177,7 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
                         {
                             new Label {
                                 Text = subject,
-                                Style = (Style)Device.Styles.SubtitleStyle,
+                                Style = (Xamarin.Forms.Style)Device.Styles.SubtitleStyle,
                                 HorizontalOptions = LayoutOptions.Center
                             },
                             subjectGrid

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Contacts;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenleRo.Droid.Interfaces.Contacts))]
+
 namespace ZenleRo.Droid.Interfaces
 {
     public class Contacts : IContacts

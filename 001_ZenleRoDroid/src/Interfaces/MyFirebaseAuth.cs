@@ -5,6 +5,8 @@ using Java.Util.Concurrent;
 using System;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenleRo.Droid.Interfaces.MyFirebaseAuth))]
+
 namespace ZenleRo.Droid.Interfaces
 {
     public class MyFirebaseAuth : ZenleRo.Forms.IFirebaseAuth

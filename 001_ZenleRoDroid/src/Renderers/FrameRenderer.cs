@@ -6,6 +6,8 @@ using System.Linq;
 using System.Timers;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Frame), typeof(ZenleRo.Droid.Renderers.FrameRenderer))]
+
 namespace ZenleRo.Droid.Renderers
 {
     /// <summary>
