@@ -30,6 +30,11 @@ namespace ZenleRo.Example
             return text.ToString();
         }
 
+        static string Describe(Image image)
+        {
+            return "(" + ((image.Source as FileImageSource)?.File ?? (image.Source as UriImageSource)?.Uri.ToString()) + ")";
+        }
+
         static void Print(Element element, int depth, System.Text.StringBuilder text)
         {
             var visual = element as VisualElement;
@@ -63,12 +68,11 @@ namespace ZenleRo.Example
             var children = ((IElementController)element).LogicalChildren.OfType<VisualElement>().Where(child => child.IsVisible).ToList();
             string line = null;
             if (element is Layout && children.Any() && children.All(child => child is Label || child is Image))
-                line = string.Join(" ", children.Select(child => child is Label word ? word.Text : "(" + (((Image)child).Source as FileImageSource)?.File + ")"));
+                line = string.Join(" ", children.Select(child => child is Label word ? word.Text : Describe((Image)child)));
             else if (element is Label label && !string.IsNullOrWhiteSpace(label.Text)) line = label.Text;
             else if (element is Button button) line = "[" + button.Text + "]";
             else if (element is Entry entry) line = "<" + entry.Placeholder + ": " + entry.Text + ">";
-            else if (element is Image image && image.Source is FileImageSource file) line = "(" + file.File + ")";
-            else if (element is Image uriImage && uriImage.Source is UriImageSource uri) line = "(" + uri.Uri + ")";
+            else if (element is Image image) line = Describe(image);
             if (line != null)
             {
                 text.AppendLine(indent + line.Replace("\n", "\n" + indent));
