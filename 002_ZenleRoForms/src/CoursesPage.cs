@@ -23,7 +23,7 @@ namespace ZenleRo.Forms
             ToolbarItems.Add(new ToolbarItem("update", "ic_refresh.png", async () =>
             {
                 await Navigation.PushPopupAsync(new PopupPage { CloseWhenBackgroundIsClicked = false, Content = new ActivityIndicator { IsRunning = true, WidthRequest = App.ScreenWidth / 4, Color = App.GetCurrent().AppStyle.ColorPrimary, HorizontalOptions = LayoutOptions.Center } });
-                var gi = await GeneralInformation.Load("https://portal.school.example/portal/Index/1000000/");
+                var gi = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
                 App.GetCurrent().GeneralInformation = gi;
                 await Navigation.PopPopupAsync();
                 Update();
@@ -39,6 +39,7 @@ namespace ZenleRo.Forms
             // Maps subject to the chosen course. A present key with a null value still gets a row,
             // but its texts are null and the card is grey.
             var courses = App.GetCurrent().Courses;
+            this.grid.Children.Clear();
             int i = 0;
             foreach (var subject in App.GetCurrent().GeneralInformation.Subjects.Keys)
             {
@@ -84,7 +85,7 @@ namespace ZenleRo.Forms
         private async void Reload()
         {
             await Navigation.PushPopupAsync(new PopupPage { CloseWhenBackgroundIsClicked = false, Content = new ActivityIndicator { IsRunning = true, WidthRequest = App.ScreenWidth / 4, Color = App.GetCurrent().AppStyle.ColorPrimary, HorizontalOptions = LayoutOptions.Center } });
-            var gi = await GeneralInformation.Load("https://portal.school.example/portal/Index/1000000/");
+            var gi = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
             App.GetCurrent().GeneralInformation = gi;
             await Navigation.PopPopupAsync();
             Update();

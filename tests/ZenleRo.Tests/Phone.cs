@@ -98,6 +98,27 @@ namespace ZenleRo.Tests
             Tap(target ?? Text(text, root));
         }
 
+        public static void ToolbarTap(Page page, string text)
+        {
+            ((IMenuItemController)page.ToolbarItems.First(item => item.Text == text)).Activate();
+            Idle();
+        }
+
+        public static void Type(string placeholder, string text)
+        {
+            Find<Entry>(Top).First(entry => entry.Placeholder == placeholder).Text = text;
+        }
+
+        /// <summary>Settings → Anmelden with these credentials.</summary>
+        public static void LogIn(string userName = "max.beispiel", string password = "Sommer2017")
+        {
+            ToolbarTap(Tabs, "Einstellungen");
+            Tap("Anmelden");
+            Type("Benutzername", userName);
+            Type("Passwort", password);
+            Tap("Anmelden");
+        }
+
         public static void LongPress(VisualElement element)
         {
             Idle();
