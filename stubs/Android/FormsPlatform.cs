@@ -44,6 +44,7 @@ namespace Xamarin.Forms
             Ticker.SetDefault(new AndroidTicker());
             DependencyService.Register<ISystemResourcesProvider, AndroidSystemResources>();
             DependencyService.Register<IDeserializer, AndroidDeserializer>();
+            Registrar.Registered.Register(typeof(WebView), typeof(WebViewRenderer));
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             IsInitialized = true;
         }
@@ -346,6 +347,37 @@ namespace Xamarin.Forms.Platform.Android
     {
         public DefaultRenderer(Context context) : base(context)
         {
+        }
+    }
+
+    /// <summary>
+    /// The web view of a Forms WebView: it shows the element's page; a link the user follows is
+    /// first offered to the element's Navigating, which may cancel it.
+    /// </summary>
+    public class WebViewRenderer : VisualElementRenderer<WebView>
+    {
+        public WebViewRenderer(Context context) : base(context)
+        {
+        }
+
+        public string Html { get; private set; }
+        public string Url { get; private set; }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        {
+            Html = (e.NewElement.Source as HtmlWebViewSource)?.Html;
+            Url = (e.NewElement.Source as UrlWebViewSource)?.Url;
+        }
+
+        public void FollowLink(string url)
+        {
+            var source = new UrlWebViewSource { Url = url };
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+            Element.SendNavigating(navigating);
+            if (navigating.Cancel) return;
+            Html = null;
+            Url = url;
+            Element.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
         }
     }
 

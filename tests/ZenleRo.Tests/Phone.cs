@@ -43,6 +43,8 @@ namespace ZenleRo.Tests
             foreach (var popup in PopupNavigation.Instance.PopupStack)
                 PopupNavigation.Instance.RemovePageAsync(popup);
             Network.LoadingUrLs.Clear();
+            // One app at a time: the push handler of an earlier test's app goes with it.
+            typeof(Microsoft.AppCenter.Push.Push).GetField("PushNotificationReceived", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             Phone.Toasts.Clear();
             Phone.OpenedUris.Clear();
             var activity = Phone.Launch<MainActivity>();
@@ -117,6 +119,15 @@ namespace ZenleRo.Tests
             Type("Benutzername", userName);
             Type("Passwort", password);
             Tap("Anmelden");
+        }
+
+        /// <summary>The drawer row of a plugin: its icon, name and star cards.</summary>
+        public static Frame[] DrawerRow(string name)
+        {
+            var label = Text(name, Main.Master);
+            var grid = (Grid)label.Parent.Parent;
+            int row = Grid.GetRow((BindableObject)label.Parent);
+            return grid.Children.OfType<Frame>().Where(card => Grid.GetRow(card) == row).OrderBy(card => Grid.GetColumn(card)).ToArray();
         }
 
         public static void LongPress(VisualElement element)
