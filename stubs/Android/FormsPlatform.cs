@@ -256,13 +256,21 @@ namespace Xamarin.Forms
 
         public Task SerializePropertiesAsync(IDictionary<string, object> properties)
         {
-            string json = JsonConvert.SerializeObject(properties);
+            string json = JsonConvert.SerializeObject(properties), path = FilePath;
+            Interlocked.Increment(ref Phone.Busy);
             return Task.Run(() =>
             {
-                lock (fileLock)
+                try
                 {
-                    Directory.CreateDirectory(Phone.FilesDir);
-                    File.WriteAllText(FilePath, json);
+                    lock (fileLock)
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(path));
+                        File.WriteAllText(path, json);
+                    }
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref Phone.Busy);
                 }
             });
         }
@@ -340,6 +348,20 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (Element.BackgroundColor != Color.Default)
                 canvas.DrawColor(Element.BackgroundColor.ToAndroid());
+        }
+    }
+
+    public abstract class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : global::Android.Views.View
+    {
+        protected ViewRenderer(Context context) : base(context)
+        {
+        }
+
+        public TNativeView Control { get; private set; }
+
+        protected void SetNativeControl(TNativeView control)
+        {
+            Control = control;
         }
     }
 
@@ -454,13 +476,13 @@ namespace Xamarin.Forms.Platform.Android
             var screen = new Rectangle(0, 0, Phone.WidthPixels / Phone.Density, Phone.HeightPixels / Phone.Density);
             foreach (Page root in Screen.ToList())
             {
+                foreach (var element in new Element[] { root }.Concat(root.Descendants()).OfType<VisualElement>().ToList())
+                    if (GetRenderer(element) == null)
+                        CreateRenderer(element);
                 if (root.Bounds != screen)
                     root.Layout(screen);
                 foreach (var page in root.Descendants().OfType<Page>().Where(p => p.Width <= 0 && p.Parent is Page).ToList())
                     ((Page)page.Parent).ForceLayout();
-                foreach (var element in new Element[] { root }.Concat(root.Descendants()).OfType<VisualElement>())
-                    if (GetRenderer(element) == null)
-                        CreateRenderer(element);
             }
         }
 
@@ -472,6 +494,7 @@ namespace Xamarin.Forms.Platform.Android
                 : new DefaultRenderer(Forms.Context);
             renderers.Add(element, renderer);
             renderer.SetElement(element);
+            element.IsPlatformEnabled = true;
         }
     }
 }

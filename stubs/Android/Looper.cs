@@ -107,7 +107,10 @@ namespace Android.OS
             return true;
         }
 
-        /// <summary>Pumps until no work has come for the quiet time (or the timeout passed).</summary>
+        /// <summary>
+        /// Pumps until no work has come for the quiet time and none is under way off the main
+        /// thread (or the timeout passed).
+        /// </summary>
         public void RunUntilIdle(TimeSpan quiet, TimeSpan timeout)
         {
             var end = clock.Elapsed + timeout;
@@ -115,7 +118,7 @@ namespace Android.OS
             dirty = true;
             while (clock.Elapsed - lastWork < quiet && clock.Elapsed < end)
             {
-                if (RunDue()) lastWork = clock.Elapsed;
+                if (RunDue() || AndroidHost.Phone.Busy > 0) lastWork = clock.Elapsed;
                 else Wait(20);
             }
         }

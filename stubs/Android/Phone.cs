@@ -28,6 +28,9 @@ namespace AndroidHost
         /// <summary>Texts of the SMS the phone received, newest last.</summary>
         public static List<string> SmsInbox = new List<string>();
 
+        /// <summary>Work under way off the main thread (network requests, file writes).</summary>
+        public static int Busy;
+
         public static Activity Activity { get; private set; }
 
         /// <summary>

@@ -21,7 +21,20 @@ namespace Xamarin.Android.Net
     /// </summary>
     public class AndroidClientHandler : HttpClientHandler
     {
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            Interlocked.Increment(ref Phone.Busy);
+            try
+            {
+                return await Send(request, cancellationToken);
+            }
+            finally
+            {
+                Interlocked.Decrement(ref Phone.Busy);
+            }
+        }
+
+        Task<HttpResponseMessage> Send(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             var hosts = (Environment.GetEnvironmentVariable("ZENLERO_HOSTS") ?? "")
                 .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
