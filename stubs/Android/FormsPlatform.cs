@@ -481,6 +481,14 @@ namespace Xamarin.Forms.Platform.Android
                         CreateRenderer(element);
                 if (root.Bounds != screen)
                     root.Layout(screen);
+                // A drawer page leaves the layout of its detail (full size) and drawer to the platform.
+                foreach (MasterDetailPage drawer in new Element[] { root }.Concat(root.Descendants()).OfType<MasterDetailPage>().Where(d => d.Width > 0).ToList())
+                {
+                    if (drawer.Detail.Bounds != new Rectangle(Point.Zero, drawer.Bounds.Size))
+                        drawer.Detail.Layout(new Rectangle(Point.Zero, drawer.Bounds.Size));
+                    if (drawer.Master.Bounds != new Rectangle(0, 0, Math.Min(drawer.Width - 56, 320), drawer.Height))
+                        drawer.Master.Layout(new Rectangle(0, 0, Math.Min(drawer.Width - 56, 320), drawer.Height));
+                }
                 foreach (var page in root.Descendants().OfType<Page>().Where(p => p.Width <= 0 && p.Parent is Page).ToList())
                     ((Page)page.Parent).ForceLayout();
             }

@@ -47,6 +47,7 @@ namespace ZenleRo.Tests
             typeof(Microsoft.AppCenter.Push.Push).GetField("PushNotificationReceived", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             Phone.Toasts.Clear();
             Phone.OpenedUris.Clear();
+            typeof(Microsoft.AppCenter.AppCenter).GetProperty("Configured").SetValue(null, false);
             var activity = Phone.Launch<MainActivity>();
             Idle();
             return activity;

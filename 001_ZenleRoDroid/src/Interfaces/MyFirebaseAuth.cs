@@ -76,11 +76,10 @@ namespace ZenleRo.Droid.Interfaces
 
         public string GetIdToken()
         {
-            Task.Run(async () =>
+            return Task.Run(async () =>
             {
-                var idToken = (await FirebaseAuth.Instance.CurrentUser.GetIdTokenAsync(true)).Token;
-            });
-            return " ";
+                return (await FirebaseAuth.Instance.CurrentUser.GetIdTokenAsync(true)).Token;
+            }).Result;
         }
 
         class OnVerificationStateChangedCallbacks : PhoneAuthProvider.OnVerificationStateChangedCallbacks
