@@ -26,7 +26,7 @@ namespace Xamarin.Android.Net
             Interlocked.Increment(ref Phone.Busy);
             try
             {
-                return await Send(request, cancellationToken);
+                return await Forward(request, cancellationToken);
             }
             finally
             {
@@ -34,7 +34,7 @@ namespace Xamarin.Android.Net
             }
         }
 
-        Task<HttpResponseMessage> Send(HttpRequestMessage request, CancellationToken cancellationToken)
+        Task<HttpResponseMessage> Forward(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             var hosts = (Environment.GetEnvironmentVariable("ZENLERO_HOSTS") ?? "")
                 .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
@@ -185,6 +185,8 @@ namespace Android.Gms.Tasks
         public Task(System.Threading.Tasks.Task<Java.Lang.Object> work)
         {
             this.work = work;
+            Interlocked.Increment(ref Phone.Busy);
+            work.ContinueWith(t => Looper.MainLooper.Post(() => Interlocked.Decrement(ref Phone.Busy)));
         }
 
         public bool IsComplete => work.IsCompleted;

@@ -135,8 +135,10 @@ namespace ZenleRo.Tests
         {
             Idle();
             Android.Views.View view = Platform.GetRenderer(element).View;
+            int vibrations = Phone.Vibrations.Count;
             view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0));
-            Looper.MainLooper.Run(TimeSpan.FromMilliseconds(500));
+            // Held until the phone buzzes, as a user does.
+            Until(() => Phone.Vibrations.Count > vibrations);
             view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, 0, 0, 0));
             Idle();
         }
