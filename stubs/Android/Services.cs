@@ -26,7 +26,9 @@ namespace Xamarin.Android.Net
             Interlocked.Increment(ref Phone.Busy);
             try
             {
-                return await Forward(request, cancellationToken);
+                HttpResponseMessage response = await Forward(request, cancellationToken);
+                await response.Content.LoadIntoBufferAsync();
+                return response;
             }
             finally
             {

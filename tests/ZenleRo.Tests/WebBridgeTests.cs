@@ -99,10 +99,13 @@ namespace ZenleRo.Tests
         public void ContactCardSendsByMailOrWhatsAppAndTogglesItsText()
         {
             Start();
-            var card = new JSContactView("sekretariat@school.example", "4915112345678");
+            LogIn();
+            var page = OpenPlugin("Kontakt");
+            Until(() => Find<JSContactView>(page).Any());
+            var card = Find<JSContactView>(page).Single();
             var other = new JSContactView("", "4915112345678");
-            CurrentApp.Plugins["Entwickler"].PageContent.Content = new StackLayout { Children = { card, other } };
-            Tap(Text("Entwickler", Main.Master));
+            ((StackLayout)card.Parent).Children.Add(other);
+            Idle();
 
             var editor = Find<Editor>(card).Single();
             var scroll = (ScrollView)editor.Parent;
