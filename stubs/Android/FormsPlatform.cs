@@ -412,6 +412,7 @@ namespace Xamarin.Forms.Platform.Android
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
+            Looper.MainLooper.Frame -= Platform.Frame;
             Looper.MainLooper.Frame += Platform.Frame;
         }
 
@@ -419,7 +420,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application;
             Application.SetCurrentApplication(application);
-            PopupNavigation.Instance.Changed += (sender, args) => Platform.Frame();
+            PopupNavigation.Instance.Changed -= Platform.PopupsChanged;
+            PopupNavigation.Instance.Changed += Platform.PopupsChanged;
             Platform.Frame();
         }
 
@@ -492,6 +494,11 @@ namespace Xamarin.Forms.Platform.Android
                 foreach (var page in root.Descendants().OfType<Page>().Where(p => p.Width <= 0 && p.Parent is Page).ToList())
                     ((Page)page.Parent).ForceLayout();
             }
+        }
+
+        internal static void PopupsChanged(object sender, EventArgs e)
+        {
+            Frame();
         }
 
         static void CreateRenderer(VisualElement element)

@@ -18,9 +18,14 @@ namespace Android.OS
         readonly Stopwatch clock = Stopwatch.StartNew();
         bool dirty;
 
+        /// <summary>
+        /// Makes this thread the main thread. The phone has one main looper: an app started again
+        /// in the same process finds the work that is still queued.
+        /// </summary>
         public static void PrepareMainLooper()
         {
-            MainLooper = new Looper { Thread = Thread.CurrentThread };
+            MainLooper = MainLooper ?? new Looper();
+            MainLooper.Thread = Thread.CurrentThread;
             SetSynchronizationContext(MainLooper);
         }
 
@@ -108,8 +113,8 @@ namespace Android.OS
         }
 
         /// <summary>
-        /// Pumps until no work has come for the quiet time and none is under way off the main
-        /// thread (or the timeout passed).
+        /// Pumps until no work has come for the quiet time and none is under way or queued off the
+        /// main thread (or the timeout passed).
         /// </summary>
         public void RunUntilIdle(TimeSpan quiet, TimeSpan timeout)
         {
@@ -118,7 +123,7 @@ namespace Android.OS
             dirty = true;
             while (clock.Elapsed - lastWork < quiet && clock.Elapsed < end)
             {
-                if (RunDue() || AndroidHost.Phone.Busy > 0) lastWork = clock.Elapsed;
+                if (RunDue() || AndroidHost.Phone.Busy > 0 || ThreadPool.PendingWorkItemCount > 0) lastWork = clock.Elapsed;
                 else Wait(20);
             }
         }

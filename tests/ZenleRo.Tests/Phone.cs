@@ -29,6 +29,8 @@ namespace ZenleRo.Tests
         /// <summary>A first start on a new phone (nothing saved), or a restart keeping its files.</summary>
         public static MainActivity Start(bool keepFiles = false)
         {
+            // The earlier app's work is finished first, as a user waits for it.
+            Looper.MainLooper?.RunUntilIdle(TimeSpan.FromMilliseconds(300), TimeSpan.FromSeconds(20));
             if (portal == null)
             {
                 portal = new PortalServer();
