@@ -13,6 +13,7 @@ namespace ZenleRo.Forms
 	/// </summary>
 	public static class Network
 	{
+		const string Portal = "https://portal.school.example/portal/";
 		static HttpClient client;
 		static Task logIn = Task.CompletedTask;
 		public static List<string> LoadingUrLs = new List<string>();
@@ -38,7 +39,7 @@ namespace ZenleRo.Forms
 		static async Task SignIn(string userName, string password)
 		{
 			var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", userName }, { "password", password } });
-			using (HttpResponseMessage response = await client.PostAsync("https://portal.school.example/portal/Login/", form))
+			using (HttpResponseMessage response = await client.PostAsync(Portal + "Login/", form))
 			{
 				if ((int)response.StatusCode / 100 != 3)
 					throw new Exception("Die Anmeldung ist fehlgeschlagen: Benutzername oder Passwort falsch.");
@@ -47,10 +48,11 @@ namespace ZenleRo.Forms
 
 		/// <summary>
 		/// Waits for a sign-in under way, whose failure is thrown here, then returns the page's text.
+		/// Portal pages need the session, so their downloads also see a sign-in that has failed.
 		/// </summary>
 		public static async Task<string> Download(string url)
 		{
-			if (!logIn.IsCompleted)
+			if (!logIn.IsCompleted || url.StartsWith(Portal))
 				await logIn;
 			return await client.GetStringAsync(url);
 		}
