@@ -39,6 +39,8 @@ namespace ZenleRo.Tests
             }
             if (!keepFiles)
             {
+                if (Phone.FilesDir.Contains("zenlero-test-") && Directory.Exists(Phone.FilesDir))
+                    Directory.Delete(Phone.FilesDir, true);
                 Phone.FilesDir = Path.Combine(Path.GetTempPath(), "zenlero-test-" + Guid.NewGuid().ToString("N"));
                 Phone.SystemSettings["firebase.test.lab"] = "true";
             }
