@@ -27,13 +27,7 @@ namespace Java.Util.Concurrent
 {
     public sealed class TimeUnit : Java.Lang.Object
     {
-        public static readonly TimeUnit Seconds = new TimeUnit(1000);
-        public readonly long Milliseconds;
-
-        TimeUnit(long milliseconds)
-        {
-            Milliseconds = milliseconds;
-        }
+        public static readonly TimeUnit Seconds = new TimeUnit();
     }
 }
 
@@ -247,11 +241,8 @@ namespace Android.App
     public class Activity : Android.Content.Context
     {
         public Android.Views.Window Window { get; } = new Android.Views.Window();
-        public int ThemeResId { get; private set; }
-
         public void SetTheme(int resId)
         {
-            ThemeResId = resId;
         }
 
         protected virtual void OnCreate(Android.OS.Bundle savedInstanceState)
@@ -402,9 +393,6 @@ namespace Android.Graphics
             Pixels = pixels;
         }
 
-        public int Width => Pixels.Width;
-        public int Height => Pixels.Height;
-
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
             if (width <= 0 || height <= 0)
@@ -451,12 +439,10 @@ namespace Android.Views
     public class MotionEvent : Java.Lang.Object
     {
         public MotionEventActions Action { get; private set; }
-        public float RawX { get; private set; }
-        public float RawY { get; private set; }
 
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
         {
-            return new MotionEvent { Action = action, RawX = x, RawY = y };
+            return new MotionEvent { Action = action };
         }
     }
 

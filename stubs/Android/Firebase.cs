@@ -40,10 +40,7 @@ namespace Firebase.Auth
     {
         public FirebaseAuthInvalidCredentialsException(string errorCode, string message) : base(message)
         {
-            ErrorCode = errorCode;
         }
-
-        public string ErrorCode { get; private set; }
     }
 
     public class AuthCredential : Java.Lang.Object

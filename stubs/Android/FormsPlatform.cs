@@ -33,7 +33,6 @@ namespace Xamarin.Forms
     public static class Forms
     {
         public static Context Context { get; private set; }
-        public static bool IsInitialized { get; private set; }
 
         public static void Init(Context activity, Bundle bundle)
         {
@@ -46,7 +45,6 @@ namespace Xamarin.Forms
             DependencyService.Register<IDeserializer, AndroidDeserializer>();
             Registrar.Registered.Register(typeof(WebView), typeof(WebViewRenderer));
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
         }
     }
 
@@ -383,12 +381,10 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         public string Html { get; private set; }
-        public string Url { get; private set; }
 
         protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
         {
             Html = (e.NewElement.Source as HtmlWebViewSource)?.Html;
-            Url = (e.NewElement.Source as UrlWebViewSource)?.Url;
         }
 
         public void FollowLink(string url)
@@ -398,7 +394,6 @@ namespace Xamarin.Forms.Platform.Android
             Element.SendNavigating(navigating);
             if (navigating.Cancel) return;
             Html = null;
-            Url = url;
             Element.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
         }
     }

@@ -127,12 +127,5 @@ namespace Android.OS
                 else Wait(20);
             }
         }
-
-        /// <summary>Pumps for the given time.</summary>
-        public void Run(TimeSpan time)
-        {
-            var end = clock.Elapsed + time;
-            RunUntil(() => clock.Elapsed >= end, time + TimeSpan.FromSeconds(1));
-        }
     }
 }

@@ -120,7 +120,6 @@ namespace Xamarin.Contacts
     public class Contact
     {
         public string FirstName { get; set; }
-        public string LastName { get; set; }
         public string DisplayName { get; set; }
         public List<Phone> Phones { get; set; } = new List<Phone>();
     }
@@ -148,11 +147,8 @@ namespace Rg.Plugins.Popup
 {
     public static class Popup
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(global::Android.Content.Context context, Bundle bundle)
         {
-            IsInitialized = true;
         }
     }
 }
@@ -191,7 +187,6 @@ namespace Android.Gms.Tasks
             work.ContinueWith(t => Looper.MainLooper.Post(() => Interlocked.Decrement(ref Phone.Busy)));
         }
 
-        public bool IsComplete => work.IsCompleted;
         public bool IsSuccessful => work.Status == TaskStatus.RanToCompletion;
         public Exception Exception => work.Exception?.InnerException;
 

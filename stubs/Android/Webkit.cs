@@ -79,8 +79,6 @@ namespace Android.Webkit
         }
 
         public WebSettings Settings { get; } = new WebSettings();
-        /// <summary>The page that is loaded.</summary>
-        public string Data { get; private set; }
 
         public void SetWebViewClient(WebViewClient client)
         {
@@ -96,7 +94,6 @@ namespace Android.Webkit
         /// <summary>Loads the page: its scripts run in order, then the client hears that it finished.</summary>
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
         {
-            Data = data;
             Looper.MainLooper.Post(() =>
             {
                 engine = new Engine();

@@ -8,13 +8,11 @@ namespace Microsoft.AppCenter
     public static class AppCenter
     {
         public static bool Configured { get; private set; }
-        public static Type[] Services { get; private set; } = new Type[0];
         public static IDictionary<string, object> CustomProperties { get; private set; } = new Dictionary<string, object>();
 
         public static void Start(string appSecret, params Type[] services)
         {
             Configured = true;
-            Services = services;
         }
 
         public static void SetCustomProperties(CustomProperties customProperties)
@@ -53,8 +51,6 @@ namespace Microsoft.AppCenter.Push
 {
     public class PushNotificationReceivedEventArgs : EventArgs
     {
-        public string Title;
-        public string Message;
         public IDictionary<string, string> CustomData;
     }
 

@@ -22,15 +22,10 @@ namespace Rg.Plugins.Popup.Animations
 
     public class ScaleAnimation : IPopupAnimation
     {
-        public Enums.MoveAnimationOptions PositionIn { get; set; }
-        public Enums.MoveAnimationOptions PositionOut { get; set; }
         public uint DurationIn { get; set; } = 200;
-        public uint DurationOut { get; set; } = 200;
 
         public ScaleAnimation(Enums.MoveAnimationOptions positionIn, Enums.MoveAnimationOptions positionOut)
         {
-            PositionIn = positionIn;
-            PositionOut = positionOut;
         }
     }
 }
@@ -42,17 +37,6 @@ namespace Rg.Plugins.Popup.Pages
         public bool CloseWhenBackgroundIsClicked { get; set; } = true;
         public IPopupAnimation Animation { get; set; }
         public event EventHandler BackgroundClicked;
-
-        /// <summary>
-        /// A tap outside the popup's content: raises BackgroundClicked and closes the popup when
-        /// it may be closed that way.
-        /// </summary>
-        public async Task SendBackgroundClick()
-        {
-            BackgroundClicked?.Invoke(this, EventArgs.Empty);
-            if (CloseWhenBackgroundIsClicked && PopupNavigation.Instance.PopupStack.Contains(this))
-                await PopupNavigation.Instance.RemovePageAsync(this);
-        }
     }
 }
 

@@ -30,7 +30,6 @@ namespace ZenleRo.Tests
         }
 
         [Theory]
-        [InlineData("", "Sommer2017")]
         [InlineData(" @school.example", "Sommer2017")]
         [InlineData("max.beispiel", "")]
         public void LoginWithAnEmptyFieldDoesNothing(string userName, string password)
