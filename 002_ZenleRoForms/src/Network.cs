@@ -9,7 +9,7 @@ namespace ZenleRo.Forms
 {
 	/// <summary>
 	/// The one HttpClient of the app, over the platform's handler (no redirects, its own cookies),
-	/// and the sign-in to the school portal that its downloads rely on.
+	/// and the sign-in to the school portal that its downloads rely on, started as the app starts.
 	/// </summary>
 	public static class Network
 	{
@@ -21,6 +21,7 @@ namespace ZenleRo.Forms
 		public static void Init()
 		{
 			client = new HttpClient((HttpMessageHandler)DependencyService.Get<IClient>().GetHttpClientHandler());
+			LogIn();
 		}
 
 		/// <summary>

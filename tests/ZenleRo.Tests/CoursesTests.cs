@@ -122,19 +122,5 @@ namespace ZenleRo.Tests
             Assert.Equal("D_GK1", table.Table[0, 0].Course.Name);
             Assert.False(CurrentApp.Courses.ContainsKey("Deutsch"));
         }
-
-        [Fact]
-        public void UpdateReloadsTheSubjectsAndShowsThemOnce()
-        {
-            OpenCourses();
-            var page = (CoursesPage)Top;
-
-            ToolbarTap(page, "update");
-            Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
-            Idle();
-
-            Assert.Equal(4, CurrentApp.GeneralInformation.Subjects.Count);
-            Assert.Equal(4, Find<Label>(page).Count(l => l.Style == Device.Styles.SubtitleStyle));
-        }
     }
 }

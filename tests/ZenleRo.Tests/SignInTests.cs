@@ -68,13 +68,30 @@ namespace ZenleRo.Tests
         }
 
         [Fact]
-        public void ResumeSignsInAgainSoThePortalLetsThrough()
+        public void ARestartSignsInSoCoursesUpdateReloadsTheSubjects()
         {
             Start();
             LogIn();
             Start(keepFiles: true);
-            var stale = Assert.ThrowsAsync<System.Net.Http.HttpRequestException>(() => Network.Download("https://portal.school.example/portal/Index/1280089/"));
-            Until(() => stale.IsCompleted);
+            ToolbarTap(Tabs, "Einstellungen");
+            Tap("Kurse");
+            var page = (CoursesPage)Top;
+            var stored = CurrentApp.GeneralInformation;
+
+            ToolbarTap(page, "update");
+            Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            Idle();
+
+            Assert.NotSame(stored, CurrentApp.GeneralInformation);
+            Assert.Equal(4, CurrentApp.GeneralInformation.Subjects.Count);
+            Assert.Equal(4, Find<Label>(page).Count(l => l.Style == Device.Styles.SubtitleStyle));
+        }
+
+        [Fact]
+        public void ResumeSignsInWithTheStoredCredentials()
+        {
+            Start();
+            Credentials.SaveCredentials("max.beispiel", "Sommer2017");
 
             Phone.LeaveAndReturn();
             var page = Network.Download("https://portal.school.example/portal/Index/1280089/");
