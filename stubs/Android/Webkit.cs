@@ -1,7 +1,8 @@
 // Stand-in for Android.Webkit and Java.Interop's Export (part of the Android host): a web view
 // that loads a page (finished on the main looper) and runs its scripts in Jint, with the
-// JavaScript interfaces added to it. There is no HTML layout: a script that reads document
-// fails as a script error would.
+// JavaScript interfaces added to it. There is no HTML layout: a page has only
+// document.body.scrollHeight, its text's height laid out plainly, and window.scrollTo, which keeps
+// the offset.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -109,11 +110,27 @@ namespace Android.Webkit
                     }
                     engine.SetValue(pair.Key, target);
                 }
+                engine.Execute("var document = { body: { scrollHeight: " + ScrollHeight(data ?? "") + " } };"
+                    + "var window = { scrollX: 0, scrollY: 0, scrollTo: function (x, y) { window.scrollX = x; window.scrollY = y; } };");
                 if (Settings.JavaScriptEnabled)
                     foreach (Match script in Regex.Matches(data ?? "", @"<script[^>]*>(.*?)</script>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
                         Run(script.Groups[1].Value);
                 client.OnPageFinished(this, baseUrl ?? "about:blank");
             });
+        }
+
+        /// <summary>
+        /// The height of the page's text without scripts, styles and tags: a block end starts a new
+        /// line, and each line wraps at the view's width (the screen's while it has none), measured
+        /// roughly as the platform measures labels, at font size 16.
+        /// </summary>
+        int ScrollHeight(string html)
+        {
+            double width = (Width > 0 ? Width : Phone.WidthPixels) / Phone.Density, charWidth = 16 * 0.5, lineHeight = 16 * 1.2;
+            string text = Regex.Replace(html, @"<(script|style)[^>]*>.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            text = Regex.Replace(Regex.Replace(text, @"\s+", " "), @"</(p|div|li|tr|h[1-6])>|<br\s*/?>", "\n", RegexOptions.IgnoreCase);
+            int lines = Regex.Replace(text, "<[^>]*>", "").Split('\n').Select(line => line.Trim()).Sum(line => (int)Math.Ceiling(line.Length * charWidth / width));
+            return (int)Math.Ceiling(lines * lineHeight);
         }
 
         /// <summary>Runs the script in the page; the callback gets its result as JSON.</summary>

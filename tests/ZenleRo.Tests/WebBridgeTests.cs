@@ -67,18 +67,15 @@ namespace ZenleRo.Tests
         }
 
         [Fact]
-        public void SetHeightCapsTheWebViewAndAddsViewsForTheRest()
+        public void EntriesTakeTheirTextsHeightAndALongOneIsSplit()
         {
             Start();
             OpenPlugin("Entwickler");
-            var webView = EntryWebView("Über uns");
 
-            InPage(webView, "Native('setHeight', '900')");
-
-            Assert.Equal(360, webView.HeightRequest);
-            var grid = (Grid)webView.Parent;
-            Assert.Equal(new double[] { 360, 360, 180 }, grid.Children.OfType<HybridWebView>().Select(view => view.HeightRequest));
-            Assert.Contains("window.scrollTo(0,720)", ((HtmlWebViewSource)grid.Children.OfType<HybridWebView>().Last().Source).Html);
+            Assert.Equal(20, EntryWebView("Feedback").HeightRequest);
+            var views = ((Grid)EntryWebView("Über uns").Parent).Children.OfType<HybridWebView>().ToList();
+            Assert.Equal(new double[] { 360, 44 }, views.Select(view => view.HeightRequest));
+            Assert.Equal("360", InPage(views.Last(), "window.scrollY"));
         }
 
         [Fact]
