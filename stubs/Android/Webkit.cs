@@ -121,12 +121,12 @@ namespace Android.Webkit
 
         /// <summary>
         /// The height of the page's text without scripts, styles and tags: a block end starts a new
-        /// line, and each line wraps at the view's width (the screen's while it has none), measured
-        /// roughly as the platform measures labels, at font size 16.
+        /// line, and each line wraps at the screen's width (the native view is never laid out here),
+        /// measured roughly as the platform measures labels, at font size 16.
         /// </summary>
         int ScrollHeight(string html)
         {
-            double width = (Width > 0 ? Width : Phone.WidthPixels) / Phone.Density, charWidth = 16 * 0.5, lineHeight = 16 * 1.2;
+            double width = Phone.WidthPixels / Phone.Density, charWidth = 16 * 0.5, lineHeight = 16 * 1.2;
             string text = Regex.Replace(html, @"<(script|style)[^>]*>.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             text = Regex.Replace(Regex.Replace(text, @"\s+", " "), @"</(p|div|li|tr|h[1-6])>|<br\s*/?>", "\n", RegexOptions.IgnoreCase);
             int lines = Regex.Replace(text, "<[^>]*>", "").Split('\n').Select(line => line.Trim()).Sum(line => (int)Math.Ceiling(line.Length * charWidth / width));
