@@ -64,10 +64,12 @@ namespace Android.OS
             return this;
         }
 
-        /// <summary>Runs the work that is due, then a frame if anything ran. False: nothing was due.</summary>
+        /// <summary>
+        /// Runs the work that is due, then a frame if anything ran or one was asked for. False: neither
+        /// work nor a frame ran (the frame counts as work: it can queue more).
+        /// </summary>
         bool RunDue()
         {
-            bool ran = false;
             while (true)
             {
                 Action action;
@@ -78,14 +80,12 @@ namespace Android.OS
                     queue.RemoveAt(0);
                 }
                 action();
-                ran = dirty = true;
+                dirty = true;
             }
-            if (dirty)
-            {
-                dirty = false;
-                Frame?.Invoke();
-            }
-            return ran;
+            if (!dirty) return false;
+            dirty = false;
+            Frame?.Invoke();
+            return true;
         }
 
         void Wait(int milliseconds)
