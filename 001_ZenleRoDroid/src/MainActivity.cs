@@ -102,7 +102,7 @@ namespace ZenleRo.Droid
 					Toast.MakeText(this, "This device doesn't support the crop action!", ToastLength.Long).Show();
 				}
 			}
-            else if (requestCode == 2) {
+            else if (requestCode == 2 && resultCode == Result.Ok) {
                 // One file per user id under profilepictures, so a new upload replaces the earlier
                 // picture. A signed-in user is required.
                 var storageRef = FirebaseStorage.Instance.GetReferenceFromUrl("gs://YOUR_FIREBASE_STORAGE_BUCKET").Child("profilepictures/" + FirebaseAuth.Instance.CurrentUser.Uid);

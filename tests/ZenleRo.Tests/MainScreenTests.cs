@@ -42,6 +42,8 @@ namespace ZenleRo.Tests
         public void LongPressTogglesTheFavouriteTabAndShortTapOnlyTaps()
         {
             Start();
+            // Its renderer gets the element again, as a reused cell's does; one press still acts once.
+            Platform.GetRenderer(DrawerRow("Entwickler")[1]).SetElement(DrawerRow("Entwickler")[1]);
             Phone.Vibrations.Clear();
             LongPress(DrawerRow("Entwickler")[1]);
 

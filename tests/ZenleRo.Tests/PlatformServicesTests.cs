@@ -188,6 +188,10 @@ namespace ZenleRo.Tests
             Assert.Equal("com.android.camera.action.CROP", Phone.StartedActivities[1].Key.Action);
             Assert.Equal(2, Phone.StartedActivities[1].Value);
 
+            Phone.Activity.PerformActivityResult(2, Result.Canceled, null);
+            Idle();
+            Assert.DoesNotContain("Uploaded Successful", Phone.Toasts);
+
             Phone.Activity.PerformActivityResult(2, Result.Ok, new Intent());
             Until(() => Phone.Toasts.Contains("Uploaded Successful"));
             Assert.Equal(new byte[] { 1, 2, 3 }, FirebaseStorage.Instance.Files["profilepictures/" + FirebaseAuth.Instance.CurrentUser.Uid]);

@@ -44,8 +44,11 @@ namespace ZenleRo.Droid.Renderers
                 }
             }
 
-            // This handler is added on every element change, so the timer can gain more than one
-            // Elapsed handler.
+            // The handler is added with the first element only, so a renderer that gets another
+            // element keeps one Elapsed handler.
+            if (e.OldElement != null)
+                return;
+
             pressTimer.Elapsed += (sender, args) =>
             {
                 // Timer.Elapsed runs on a thread-pool thread; the flag, vibration and commands are
