@@ -79,7 +79,7 @@ namespace ZenleRo.Forms
 			};
 			MainPage = page;
 
-			Push.PushNotificationReceived += (sender, e) => {
+			Push.PushNotificationReceived += async (sender, e) => {
 				if (e.CustomData != null && e.CustomData.ContainsKey("type")) {
 					if (e.CustomData["type"] == "update")
 					{
@@ -99,8 +99,7 @@ namespace ZenleRo.Forms
 							{
 								try
 								{
-									while (mainPage.Navigation.NavigationStack.Count > 1)
-										mainPage.Navigation.PopAsync();
+									await mainPage.Navigation.PopToRootAsync();
 								}
 								catch (Exception exception)
 								{

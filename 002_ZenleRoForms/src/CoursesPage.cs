@@ -1,3 +1,4 @@
+using System;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
@@ -19,14 +20,22 @@ namespace ZenleRo.Forms
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
             Title = "Kursauswahl";
             // Background taps don't close the spinner popup, so input stays blocked while loading.
-            // The popup is removed only after Load returns; if Load throws, it stays open.
+            // The popup is removed once Load returns; if Load throws, an error popup replaces it.
             ToolbarItems.Add(new ToolbarItem("update", "ic_refresh.png", async () =>
             {
                 await Navigation.PushPopupAsync(new PopupPage { CloseWhenBackgroundIsClicked = false, Content = new ActivityIndicator { IsRunning = true, WidthRequest = App.ScreenWidth / 4, Color = App.GetCurrent().AppStyle.ColorPrimary, HorizontalOptions = LayoutOptions.Center } });
-                var gi = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
-                App.GetCurrent().GeneralInformation = gi;
-                await Navigation.PopPopupAsync();
-                Update();
+                try
+                {
+                    var gi = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
+                    App.GetCurrent().GeneralInformation = gi;
+                    await Navigation.PopPopupAsync();
+                    Update();
+                }
+                catch (Exception e)
+                {
+                    await Navigation.PopPopupAsync();
+                    await Navigation.PushPopupAsync(new PopupPage { Content = new CardView(true) { Content = new Label { Text = e.Message }, BackgroundColor = Color.White, VerticalOptions = LayoutOptions.Center } });
+                }
             }));
             BindingContext = App.GetCurrent().AppStyle;
             SetBinding(BackgroundColorProperty, new Binding("ColorBackground"));
@@ -40,6 +49,7 @@ namespace ZenleRo.Forms
             // but its texts are null and the card is grey.
             var courses = App.GetCurrent().Courses;
             this.grid.Children.Clear();
+            this.grid.RowDefinitions.Clear();
             int i = 0;
             foreach (var subject in App.GetCurrent().GeneralInformation.Subjects.Keys)
             {
@@ -80,15 +90,23 @@ namespace ZenleRo.Forms
         }
 
         /// <summary>
-        /// async void: exceptions from Load are not returned to any caller.
+        /// async void: an exception from Load is shown in a popup, not returned to any caller.
         /// </summary>
         private async void Reload()
         {
             await Navigation.PushPopupAsync(new PopupPage { CloseWhenBackgroundIsClicked = false, Content = new ActivityIndicator { IsRunning = true, WidthRequest = App.ScreenWidth / 4, Color = App.GetCurrent().AppStyle.ColorPrimary, HorizontalOptions = LayoutOptions.Center } });
-            var gi = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
-            App.GetCurrent().GeneralInformation = gi;
-            await Navigation.PopPopupAsync();
-            Update();
+            try
+            {
+                var gi = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
+                App.GetCurrent().GeneralInformation = gi;
+                await Navigation.PopPopupAsync();
+                Update();
+            }
+            catch (Exception e)
+            {
+                await Navigation.PopPopupAsync();
+                await Navigation.PushPopupAsync(new PopupPage { Content = new CardView(true) { Content = new Label { Text = e.Message }, BackgroundColor = Color.White, VerticalOptions = LayoutOptions.Center } });
+            }
         }
     }
 }

@@ -49,7 +49,7 @@ namespace ZenleRo.Forms
                 Margin = 2,
                 BackgroundColor = Color.White,
                 IsVisible = mail.Length > 0,
-                GestureRecognizers = { new TapGestureRecognizer { Command = new Command(() => { Device.OpenUri(new Uri("mailto:" + mail + "?subject=" + WebUtility.UrlEncode(title.Text) + "&body=" + WebUtility.UrlEncode(text.Text))); }) } }
+                GestureRecognizers = { new TapGestureRecognizer { Command = new Command(() => { Device.OpenUri(new Uri("mailto:" + mail + "?subject=" + Uri.EscapeDataString(title.Text ?? "") + "&body=" + Uri.EscapeDataString(text.Text ?? ""))); }) } }
             }, 2, 0);
 
             titleGrid.Children.Add(switchImage, 3, 0);

@@ -158,7 +158,7 @@ namespace ZenleRo.Forms
 							{
 								Uri = new Uri(plugin.Icon),
 								CachingEnabled = true,
-								CacheValidity = new TimeSpan(365, 0, 0)
+								CacheValidity = TimeSpan.FromDays(365)
 							}
 						}
 					}, 0, i * 2);

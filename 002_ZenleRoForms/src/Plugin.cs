@@ -58,20 +58,21 @@ namespace ZenleRo.Forms
 
 		/// <summary>
 		/// A non-empty argument replaces and persists the content and ends the refresh; an empty
-		/// one only re-renders what is stored.
+		/// one only re-renders what is stored. Content that is not a page throws here, to the
+		/// caller, and the stored content stays.
 		/// </summary>
 		public void Load(string content = "")
 		{
 			if (!string.IsNullOrEmpty(content))
 			{
+				JsonConvert.DeserializeObject<HtmlPage>(content);
 				htmlContent = content;
 				App.GetCurrent().SavePlugins();
 				Page.PullToRefreshLayout.IsRefreshing = false;
 			}
 			if (string.IsNullOrEmpty(htmlContent)) return;
 
-			// Rendering creates views, so it runs on the UI thread; invalid JSON throws there
-			// rather than in the caller.
+			// Rendering creates views, so it runs on the UI thread.
 			Device.BeginInvokeOnMainThread(() => 
 			{
 				PageContent.Content = JsonConvert.DeserializeObject<HtmlPage>(htmlContent).Render();

@@ -58,7 +58,7 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
                 new Action(async () =>
                 {
                     // The spinner blocks background taps while the course information reloads. It
-                    // is only removed after loading finishes.
+                    // is only removed after loading finishes, or replaced by an error popup.
                     await Navigation.PushPopupAsync(new PopupPage
                     {
                         CloseWhenBackgroundIsClicked = false,
@@ -70,12 +70,28 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
                             HorizontalOptions = LayoutOptions.Center
                         }
                     });
-                    // The loaded information replaces the app-wide one, and Update then rebuilds
-                    // every card from it.
-                    var generalInformation = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
-                    App.GetCurrent().GeneralInformation = generalInformation;
-                    await Navigation.PopPopupAsync();
-                    Update();
+                    try
+                    {
+                        // The loaded information replaces the app-wide one, and Update then rebuilds
+                        // every card from it.
+                        var generalInformation = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
+                        App.GetCurrent().GeneralInformation = generalInformation;
+                        await Navigation.PopPopupAsync();
+                        Update();
+                    }
+                    catch (Exception e)
+                    {
+                        await Navigation.PopPopupAsync();
+                        await Navigation.PushPopupAsync(new PopupPage
+                        {
+                            Content = new CardView(true)
+                            {
+                                Content = new Label { Text = e.Message },
+                                BackgroundColor = Color.White,
+                                VerticalOptions = LayoutOptions.Center
+                            }
+                        });
+                    }
                 })
             ));
             TutorialPage.ContinueButton.Text = "Tutorial abschließen";
@@ -84,8 +100,10 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
 
         public void Update()
         {
-            // Cards are cleared first so that a refresh does not place a second set of cards.
+            // Cards and rows are cleared first so that a refresh does not place a second set of
+            // cards.
             ContentGrid.Children.Clear();
+            ContentGrid.RowDefinitions.Clear();
             var courses = App.GetCurrent().Courses;
             int index = 0;
             foreach (var subject in App.GetCurrent().GeneralInformation.Subjects.Keys)

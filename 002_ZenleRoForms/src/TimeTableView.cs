@@ -87,11 +87,10 @@ namespace ZenleRo.Forms
                     RowDefinitions[hour + 1].Height = new GridLength(0);
             // Periods pair as 0-1, 2-3 and so on. The first cell spans both rows and the second is
             // hidden when both are free, or when both hold the same course from the same lesson.
-            // First throws if no lesson of that course matches the day and hour.
             for (int doubleHour = 0; doubleHour < 5; doubleHour++)
                 for (int day = 0; day < 5; day++)
                     if (Table[day, doubleHour * 2].Course == Table[day, doubleHour * 2 + 1].Course)
-                        if (Table[day, doubleHour * 2].Course == null || Table[day, doubleHour * 2].Course.Lessons.First(l => l.Day == day && (l.HourFrom == doubleHour * 2 || l.HourTo == doubleHour * 2)) == Table[day, doubleHour * 2].Course.Lessons.First(l => l.Day == day && (l.HourFrom == doubleHour * 2 + 1 || l.HourTo == doubleHour * 2 + 1)))
+                        if (Table[day, doubleHour * 2].Course == null || Table[day, doubleHour * 2].Lesson == Table[day, doubleHour * 2 + 1].Lesson)
                         {
                             SetRowSpan(Table[day, doubleHour * 2], 2);
                             Table[day, doubleHour * 2 + 1].IsVisible = false;

@@ -78,7 +78,7 @@ namespace ZenleRo.Forms
 
 			// New card starts off-screen to the right and slides in while the old one slides out
 			// to the left.
-			cardView.TranslationX = cardView.Width;
+			cardView.TranslationX = InfoLabelGrid.Width;
 			cardView.TranslateTo(0, 0, 500, Easing.CubicInOut);
 
 			// Removing index 0 only after the slide finishes keeps the outgoing card visible

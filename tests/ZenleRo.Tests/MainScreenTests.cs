@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AndroidHost;
 using Microsoft.AppCenter.Push;
+using Newtonsoft.Json.Linq;
 using Refractored.XamForms.PullToRefresh;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -119,6 +120,16 @@ namespace ZenleRo.Tests
 
             Assert.Equal(new[] { "Fehler" }, EntryTitles(plugin));
             Assert.Contains("Nicht verfügbar", Find<Label>(plugin.PageContent).Select(label => label.Text));
+
+            // A web page instead of the plugin's content leaves what is stored and shown.
+            var entwickler = CurrentApp.Plugins["Entwickler"];
+            string content = entwickler.HtmlContent;
+            entwickler.Url = "https://portal.school.example/portal/Login/";
+            Network.LoadURL(entwickler.Url);
+            Until(() => !Network.LoadingUrLs.Contains(entwickler.Url));
+            Idle();
+            Assert.Equal(content, entwickler.HtmlContent);
+            Assert.Equal(3, EntryTitles(entwickler).Count);
         }
 
         static TimeTableView OpenTimetable()
@@ -148,6 +159,13 @@ namespace ZenleRo.Tests
             Tap(Find<Image>(table).Single(image => ((FileImageSource)image.Source).File == "ic_arrow_right"));
             Assert.Equal(!even, table.Table[3, 4].Course != null);
             Assert.Equal(even, table.Table[4, 0].Course != null);
+
+            // A lesson over three periods merges its first pair and fills the third.
+            CurrentApp.Courses["Physik"] = new Course(JArray.Parse("[\"PH_GK1\", \"Hr. Muster\", [[2, 0, 2, \"C101\"]]]"));
+            Find<PullToRefreshLayout>(Top).Single().Pull();
+            Assert.Equal(2, Grid.GetRowSpan(table.Table[2, 0]));
+            Assert.False(table.Table[2, 1].IsVisible);
+            Assert.Equal("PH_GK1", table.Table[2, 2].Course.Name);
         }
 
         [Fact]

@@ -116,6 +116,21 @@ namespace ZenleRo.Tests
             Find<Entry>(Top).First(entry => entry.Placeholder == placeholder).Text = text;
         }
 
+        /// <summary>Does this with the phone's network off: no host can be reached.</summary>
+        public static void Offline(Action action)
+        {
+            string hosts = Environment.GetEnvironmentVariable("ZENLERO_HOSTS");
+            Environment.SetEnvironmentVariable("ZENLERO_HOSTS", "");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ZENLERO_HOSTS", hosts);
+            }
+        }
+
         /// <summary>Settings → Anmelden with these credentials.</summary>
         public static void LogIn(string userName = "max.beispiel", string password = "Sommer2017")
         {

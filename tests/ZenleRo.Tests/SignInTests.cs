@@ -85,6 +85,12 @@ namespace ZenleRo.Tests
             Assert.NotSame(stored, CurrentApp.GeneralInformation);
             Assert.Equal(4, CurrentApp.GeneralInformation.Subjects.Count);
             Assert.Equal(4, Find<Label>(page).Count(l => l.Style == Device.Styles.SubtitleStyle));
+            Assert.Equal(2, ((Grid)((ScrollView)page.Content).Content).RowDefinitions.Count);
+
+            // Offline, the spinner gives way to the error and the cards stay.
+            Offline(() => ToolbarTap(page, "update"));
+            Assert.Contains("portal.school.example", Find<Label>(PopupNavigation.Instance.PopupStack.Single()).Single().Text);
+            Assert.Equal(4, Find<Label>(page).Count(l => l.Style == Device.Styles.SubtitleStyle));
         }
 
         [Fact]

@@ -43,6 +43,9 @@ namespace ZenleRo.Tests
             Tap("Mathematik", subjects);
             Assert.IsType<ChangeCoursePage>(Find<ChangeCoursePage>(PopupNavigation.Instance.PopupStack.Single()).Single());
             Tap("Kein Kurs", PopupNavigation.Instance.PopupStack.Single());
+            Offline(() => ToolbarTap(tutorial, "update"));
+            Assert.Contains("portal.school.example", Find<Label>(PopupNavigation.Instance.PopupStack.Single()).Single().Text);
+            PopupNavigation.Instance.PopAsync();
 
             Tap("Tutorial abschließen");
             Assert.Same(Main, ((NavigationPage)CurrentApp.MainPage).CurrentPage);

@@ -115,7 +115,7 @@ namespace ZenleRo.Tests
             Tap(Find<Image>(card).Single(i => ((FileImageSource)i.Source).File == "ic_gmail"));
             Tap(Find<Image>(card).Single(i => ((FileImageSource)i.Source).File == "ic_whatsapp"));
 
-            Assert.Equal("mailto:sekretariat@school.example?subject=Krankmeldung&body=Max+ist+heute+krank.", Phone.OpenedUris[0].OriginalString);
+            Assert.Equal("mailto:sekretariat@school.example?subject=Krankmeldung&body=Max%20ist%20heute%20krank.", Phone.OpenedUris[0].OriginalString);
             Assert.Equal("https://api.whatsapp.com/send?phone=4915112345678&text=Krankmeldung%0A%0AMax+ist+heute+krank.", Phone.OpenedUris[1].OriginalString);
             Assert.False(((VisualElement)Find<Image>(other).Single(i => ((FileImageSource)i.Source).File == "ic_gmail").Parent).IsVisible);
         }
