@@ -87,17 +87,11 @@ namespace ZenleRo.Tests
             Start();
             Until(() => CurrentApp.Properties.ContainsKey("plugins") && ((string)CurrentApp.Properties["plugins"]).Contains("Über uns"));
 
-            string hosts = Environment.GetEnvironmentVariable("ZENLERO_HOSTS");
-            Environment.SetEnvironmentVariable("ZENLERO_HOSTS", "");
-            try
+            Offline(() =>
             {
                 Start(keepFiles: true);
                 Assert.Equal(new[] { "Über uns", "Feedback", "Version" }, EntryTitles(CurrentApp.Plugins["Entwickler"]));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("ZENLERO_HOSTS", hosts);
-            }
+            });
 
             var plugin = CurrentApp.Plugins["Entwickler"];
             plugin.PageContent.Content = new StackLayout();
