@@ -103,7 +103,7 @@ namespace ZenleRo.Forms
 								}
 								catch (Exception exception)
 								{
-									PopupPage pe = new PopupPage
+									PopupPage popupPage = new PopupPage
 									{
 										Content = new CardView(true)
 										{
@@ -115,11 +115,11 @@ namespace ZenleRo.Forms
 											VerticalOptions = LayoutOptions.Center
 										}
 									};
-									mainPage.Navigation.PushPopupAsync(pe);
+									mainPage.Navigation.PushPopupAsync(popupPage);
 								}
 								mainPage.IsPresented = false;
 								FavoritePage.Current.CurrentPage = plugin.Page;
-								plugin.Page.PullToRefreshLayout.IsRefreshing = Network.LoadingUrLs.Contains(plugin.Url);
+								plugin.Page.PullToRefreshLayout.IsRefreshing = Network.LoadingURLs.Contains(plugin.Url);
 							}
 							else if (plugins.Any((p) => null != p.Page))
 								mainPage.Navigation.PushAsync(new PluginPage(plugins.First((p) => null != p.Page)));

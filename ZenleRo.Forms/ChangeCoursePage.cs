@@ -24,23 +24,23 @@ namespace ZenleRo.Forms
             // The subject must be a key in Subjects, or the indexer throws.
             foreach (Course course in App.GetCurrent().GeneralInformation.Subjects[subject].Courses)
             {
-                Grid grid1 = new Grid()
+                Grid courseGrid = new Grid()
                     .Invoke(e => e.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto }))
                     .Invoke(e => e.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto }))
                     .Invoke(e => e.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto }))
                     .Invoke(e => e.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto }));
-                grid1.HorizontalOptions = LayoutOptions.Center;
-                grid1.Children.Add(new Image { Source = ImageSource.FromFile("ic_numeric.png") }, 0, 0);
-                grid1.Children.Add(new ContentView
+                courseGrid.HorizontalOptions = LayoutOptions.Center;
+                courseGrid.Children.Add(new Image { Source = ImageSource.FromFile("ic_numeric.png") }, 0, 0);
+                courseGrid.Children.Add(new ContentView
                 {
                     Content = new Label { Text = course.Name }
                 }, 1, 0);
-                grid1.Children.Add(new Image { Source = ImageSource.FromFile("ic_account_location.png") }, 0, 1);
-                grid1.Children.Add(new ContentView
+                courseGrid.Children.Add(new Image { Source = ImageSource.FromFile("ic_account_location.png") }, 0, 1);
+                courseGrid.Children.Add(new ContentView
                 {
                     Content = new Label { Text = course.Teacher }
                 }, 1, 1);
-                items.Add(new CourseView(subject, course, cardView) { Content = grid1 });
+                items.Add(new CourseView(subject, course, cardView) { Content = courseGrid });
             }
             Grid grid2 = new Grid();
             grid2.BackgroundColor = Color.White;

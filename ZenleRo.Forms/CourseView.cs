@@ -54,7 +54,7 @@ namespace ZenleRo.Forms
                     }
                     
                     // Summary for the subject card: icon, text, icon, text. Only row 1 is filled.
-                    var gridInternal = new Grid()
+                    var summaryGrid = new Grid()
                     {
                         ColumnDefinitions =
                         {
@@ -72,21 +72,21 @@ namespace ZenleRo.Forms
 
                     if (course != null)
                     {
-                        gridInternal.Children.Add(new Image()
+                        summaryGrid.Children.Add(new Image()
                         {
                             Source = ImageSource.FromFile("ic_numeric.png")
                         }, 0, 1);
                         // Courses was just set to this course, so this reads back course.Name.
-                        gridInternal.Children.Add(new Label()
+                        summaryGrid.Children.Add(new Label()
                         {
                             Text = App.GetCurrent().Courses.ContainsKey(subject) ? App.GetCurrent().Courses[subject]?.Name : null,
                             Style = Device.Styles.BodyStyle
                         }, 1, 1);
-                        gridInternal.Children.Add(new Image()
+                        summaryGrid.Children.Add(new Image()
                         {
                             Source = ImageSource.FromFile("ic_account_location.png")
                         }, 2, 1);
-                        gridInternal.Children.Add(new Label()
+                        summaryGrid.Children.Add(new Label()
                         {
                             Text = App.GetCurrent().Courses.ContainsKey(subject) ? App.GetCurrent().Courses[subject]?.Teacher : null,
                             Style = Device.Styles.BodyStyle
@@ -99,7 +99,7 @@ namespace ZenleRo.Forms
                     {
                         (cardView as CardView).Content = new StackLayout { Children = {
                             new Label { Text = subject, Style = Device.Styles.SubtitleStyle },
-                            gridInternal
+                            summaryGrid
                         }
                         };
                         (cardView as CardView).BackgroundColor = App.GetCurrent().Courses.ContainsKey(subject) && App.GetCurrent().Courses[subject] != null ? Color.White : Styles.Grey.ColorPrimaryLight;
@@ -119,7 +119,7 @@ namespace ZenleRo.Forms
                     {
                         // Row 0 holds the header and row 1 the timetable. RowSpacing 1 over the
                         // grey background draws a thin divider between them.
-                        var grid_internal = new Grid()
+                        var detailsGrid = new Grid()
                         {
                             RowDefinitions =
                             {
@@ -135,7 +135,7 @@ namespace ZenleRo.Forms
                             BackgroundColor = Color.FromHex("E3E3E3")
                         };
                         // Name on the left, caption on the right at its natural width.
-                        var grid_internal_1 = new Grid()
+                        var headerGrid = new Grid()
                         {
                             RowDefinitions =
                             {
@@ -151,7 +151,7 @@ namespace ZenleRo.Forms
                             ColumnSpacing = 0,
                             BackgroundColor = Color.White
                         };
-                        grid_internal_1.Children.Add(new Label()
+                        headerGrid.Children.Add(new Label()
                         {
                             Text = course.Name,
                             FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
@@ -161,7 +161,7 @@ namespace ZenleRo.Forms
                             VerticalOptions = LayoutOptions.CenterAndExpand,
                             BackgroundColor = Color.White
                         }, 0, 0);
-                        grid_internal_1.Children.Add(new Label()
+                        headerGrid.Children.Add(new Label()
                         {
                             Text = "Hier findet der Kurs statt:",
                             FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -170,18 +170,18 @@ namespace ZenleRo.Forms
                             VerticalOptions = LayoutOptions.CenterAndExpand,
                             BackgroundColor = Color.White
                         }, 1, 0);
-                        grid_internal.Children.Add(new ContentView()
+                        detailsGrid.Children.Add(new ContentView()
                         {
-                            Content = grid_internal_1,
+                            Content = headerGrid,
                             BackgroundColor = Color.White,
                             Padding = 20
                         }, 0, 0);
                         // Timetable built from just this one course.
-                        grid_internal.Children.Add(new TimeTableView(new List<Course>() { course }, false, false), 0, 1);
+                        detailsGrid.Children.Add(new TimeTableView(new List<Course>() { course }, false, false), 0, 1);
                         Navigation.PushPopupAsync(new CenterView(new CardView(true)
                         {
                             BackgroundColor = Color.White,
-                            Content = grid_internal
+                            Content = detailsGrid
                         }, 16, 32).GetPopupPage());
                     })
                 });

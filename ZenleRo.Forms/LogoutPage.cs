@@ -21,7 +21,7 @@ namespace ZenleRo.Forms
                 BackgroundColor = Color.White
             };
 
-            var loginButton = new Button()
+            var logoutButton = new Button()
             {
                 Text = "Abmelden",
                 BackgroundColor = App.GetCurrent().AppStyle.ColorPrimary,
@@ -84,7 +84,7 @@ namespace ZenleRo.Forms
                             Children =
                             {
                                 cancelButton,
-                                loginButton
+                                logoutButton
                             },
                             Orientation = StackOrientation.Horizontal,
                             HorizontalOptions = LayoutOptions.Center

@@ -16,7 +16,7 @@ namespace ZenleRo.Forms
 		const string Portal = "https://portal.school.example/portal/";
 		static HttpClient client;
 		static Task logIn = Task.CompletedTask;
-		public static List<string> LoadingUrLs = new List<string>();
+		public static List<string> LoadingURLs = new List<string>();
 
 		public static void Init()
 		{
@@ -60,12 +60,12 @@ namespace ZenleRo.Forms
 
 		/// <summary>
 		/// Downloads the url and hands its text to every plugin with that Url; while it loads, the
-		/// url is listed in LoadingUrLs.
+		/// url is listed in LoadingURLs.
 		/// </summary>
 		public static async void LoadURL(string url)
 		{
 			if (string.IsNullOrEmpty(url)) return;
-			LoadingUrLs.Add(url);
+			LoadingURLs.Add(url);
 			try
 			{
 				string content = await Download(url);
@@ -78,7 +78,7 @@ namespace ZenleRo.Forms
 			}
 			finally
 			{
-				LoadingUrLs.Remove(url);
+				LoadingURLs.Remove(url);
 			}
 		}
 	}

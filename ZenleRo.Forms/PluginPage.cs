@@ -28,7 +28,7 @@ namespace ZenleRo.Forms
 				VerticalOptions = LayoutOptions.FillAndExpand,
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				BindingContext = App.GetCurrent().AppStyle,
-				IsRefreshing = Network.LoadingUrLs.Contains(plugin.Url)
+				IsRefreshing = Network.LoadingURLs.Contains(plugin.Url)
 			};
 			PullToRefreshLayout.SetBinding(PullToRefreshLayout.RefreshColorProperty, new Binding("ColorPrimary"));
 

@@ -109,7 +109,7 @@ namespace ZenleRo.Tests
             var plugin = new ZenleRo.Forms.Plugin { Name = "Weg", Url = "https://app.example/plugins/weg.json" };
             CurrentApp.Plugins["Weg"] = plugin;
             Network.LoadURL(plugin.Url);
-            Until(() => !Network.LoadingUrLs.Contains(plugin.Url));
+            Until(() => !Network.LoadingURLs.Contains(plugin.Url));
             Idle();
 
             Assert.Equal(new[] { "Fehler" }, EntryTitles(plugin));
@@ -120,7 +120,7 @@ namespace ZenleRo.Tests
             string content = entwickler.HtmlContent;
             entwickler.Url = "https://portal.school.example/portal/Login/";
             Network.LoadURL(entwickler.Url);
-            Until(() => !Network.LoadingUrLs.Contains(entwickler.Url));
+            Until(() => !Network.LoadingURLs.Contains(entwickler.Url));
             Idle();
             Assert.Equal(content, entwickler.HtmlContent);
             Assert.Equal(3, EntryTitles(entwickler).Count);

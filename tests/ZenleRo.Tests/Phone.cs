@@ -46,7 +46,7 @@ namespace ZenleRo.Tests
             }
             foreach (var popup in PopupNavigation.Instance.PopupStack)
                 PopupNavigation.Instance.RemovePageAsync(popup);
-            Network.LoadingUrLs.Clear();
+            Network.LoadingURLs.Clear();
             // One app at a time: the push handler of an earlier test's app goes with it.
             typeof(Microsoft.AppCenter.Push.Push).GetField("PushNotificationReceived", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             Phone.Toasts.Clear();
