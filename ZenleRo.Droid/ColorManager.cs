@@ -1,3 +1,4 @@
+using Android.OS;
 using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -16,7 +17,7 @@ namespace ZenleRo.Droid
 		/// </summary>
 		public void SetBarColor(Color c)
 		{
-			if ((int)global::Android.OS.Build.VERSION.SdkInt >= 21)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 				// The colour only shows once translucency is cleared and the window draws the
 				// system bar background itself.

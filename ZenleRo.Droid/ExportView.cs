@@ -25,8 +25,8 @@ namespace ZenleRo.Droid
 			// and not just the visible part.
 			Android.Views.View v = (Xamarin.Forms.Platform.Android.Platform.GetRenderer ( 
 				formsView.GetType () == typeof (ScrollView) 
-				? (formsView as ScrollView).Content as VisualElement 
-				: formsView as VisualElement)).View;
+				? (formsView as ScrollView).Content 
+				: formsView)).View;
 			
 			var bitmap = Bitmap.CreateBitmap (v.Width,v.Height, Bitmap.Config.Argb8888);
 			var c = new Canvas (bitmap);

@@ -23,7 +23,7 @@ namespace ZenleRo.Droid
 	/// </summary>
 	[Activity (
 		Label = "ZenleRo", Icon = "@drawable/icon", Theme = "@style/splashscreen", MainLauncher = true,
-		ConfigurationChanges = (ConfigChanges)(ConfigChanges.ScreenSize | ConfigChanges.Orientation))]
+		ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
 	public class MainActivity : FormsAppCompatActivity, IOnSuccessListener
 	{
 		/// <summary>

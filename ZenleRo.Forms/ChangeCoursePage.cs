@@ -42,15 +42,14 @@ namespace ZenleRo.Forms
                 }, 1, 1);
                 items.Add(new CourseView(subject, course, cardView) { Content = courseGrid });
             }
-            Grid grid2 = new Grid();
-            grid2.BackgroundColor = Color.White;
-            grid2.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            grid2.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            grid2.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            Grid courseTable = new Grid();
+            courseTable.BackgroundColor = Color.White;
+            courseTable.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            courseTable.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            courseTable.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             // "Kein Kurs" passes a null course and spans both columns of row 0, so the courses
             // start at row 1.
-            grid2.Children.Add(new CourseView(subject, null, cardView) { Content = new Label { Text = "Kein Kurs", HorizontalTextAlignment = TextAlignment.Center } }, 0, 2, 0, 1);
-            Grid courseTable = grid2;
+            courseTable.Children.Add(new CourseView(subject, null, cardView) { Content = new Label { Text = "Kein Kurs", HorizontalTextAlignment = TextAlignment.Center } }, 0, 2, 0, 1);
             // Two courses per row: item i goes to column i % 2, row i / 2 + 1. For example, item 3
             // lands in column 1, row 2. A new row is added at each even index.
             for (int i = 0; i < items.Count; i++)

@@ -97,12 +97,12 @@ namespace ZenleRo.Forms
                     // and it turns white only while a course is stored for the subject.
                     if (cardView != null)
                     {
-                        (cardView as CardView).Content = new StackLayout { Children = {
+                        cardView.Content = new StackLayout { Children = {
                             new Label { Text = subject, Style = Device.Styles.SubtitleStyle },
                             summaryGrid
                         }
                         };
-                        (cardView as CardView).BackgroundColor = App.GetCurrent().Courses.ContainsKey(subject) && App.GetCurrent().Courses[subject] != null ? Color.White : Styles.Grey.ColorPrimaryLight;
+                        cardView.BackgroundColor = App.GetCurrent().Courses.ContainsKey(subject) && App.GetCurrent().Courses[subject] != null ? Color.White : Styles.Grey.ColorPrimaryLight;
                     }
 
                     // The returned task is not awaited, so saving doesn't wait for the popups to

@@ -26,8 +26,7 @@ namespace ZenleRo.Forms
                 await Navigation.PushPopupAsync(new PopupPage { CloseWhenBackgroundIsClicked = false, Content = new ActivityIndicator { IsRunning = true, WidthRequest = App.ScreenWidth / 4, Color = App.GetCurrent().AppStyle.ColorPrimary, HorizontalOptions = LayoutOptions.Center } });
                 try
                 {
-                    var gi = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
-                    App.GetCurrent().GeneralInformation = gi;
+                    App.GetCurrent().GeneralInformation = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
                     await Navigation.PopPopupAsync();
                     Update();
                 }
@@ -97,8 +96,7 @@ namespace ZenleRo.Forms
             await Navigation.PushPopupAsync(new PopupPage { CloseWhenBackgroundIsClicked = false, Content = new ActivityIndicator { IsRunning = true, WidthRequest = App.ScreenWidth / 4, Color = App.GetCurrent().AppStyle.ColorPrimary, HorizontalOptions = LayoutOptions.Center } });
             try
             {
-                var gi = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
-                App.GetCurrent().GeneralInformation = gi;
+                App.GetCurrent().GeneralInformation = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
                 await Navigation.PopPopupAsync();
                 Update();
             }

@@ -51,8 +51,7 @@ namespace ZenleRo.Forms
                 try
                 {
                     Network.LogIn();
-                    var result = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
-                    App.GetCurrent().GeneralInformation = result;
+                    App.GetCurrent().GeneralInformation = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
 
                     // School and grade are recorded as custom properties for push messages.
                     Microsoft.AppCenter.AppCenter.SetCustomProperties(new Microsoft.AppCenter.CustomProperties().Set("school", App.GetCurrent().GeneralInformation.School).Set("grade", App.GetCurrent().GeneralInformation.Grade));

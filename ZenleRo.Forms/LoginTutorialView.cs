@@ -71,8 +71,7 @@ namespace ZenleRo.Forms
                     // Logging in and loading the course information must both succeed before the
                     // view switches. An exception from either goes to the catch.
                     Network.LogIn();
-                    var generalInformation = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
-                    App.GetCurrent().GeneralInformation = generalInformation;
+                    App.GetCurrent().GeneralInformation = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
                     await Navigation.PopPopupAsync();
                     tutorialPage.ContinueButton.IsVisible = true;
                     CourseSelectionTutorialView courseSelectionTutorialView = new CourseSelectionTutorialView(tutorialPage);

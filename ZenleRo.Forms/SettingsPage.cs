@@ -163,8 +163,7 @@ namespace ZenleRo.Forms
                         {
                             Command = new Command(async () =>
                             {
-                                var source = new HtmlWebViewSource() {Html = DependencyService.Get<ILicenses>().Html()};
-                                var webView = new WebView() {Source = source};
+                                var webView = new WebView() {Source = new HtmlWebViewSource() {Html = DependencyService.Get<ILicenses>().Html()}};
 
                                 // Every navigation inside the licence view opens in the system
                                 // browser and is cancelled, so the web view always keeps showing

@@ -74,8 +74,7 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
                     {
                         // The loaded information replaces the app-wide one, and Update then rebuilds
                         // every card from it.
-                        var generalInformation = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
-                        App.GetCurrent().GeneralInformation = generalInformation;
+                        App.GetCurrent().GeneralInformation = await GeneralInformation.Load("https://portal.school.example/portal/Index/1280089/");
                         await Navigation.PopPopupAsync();
                         Update();
                     }
@@ -157,7 +156,7 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
                         new Label
                         {
                             Text = courses.ContainsKey(subject) ? courses[subject]?.Name : null,
-                            Style = (Xamarin.Forms.Style)Device.Styles.BodyStyle
+                            Style = Device.Styles.BodyStyle
                         },
                         1,
                         1
@@ -174,7 +173,7 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
                         new Label
                         {
                             Text = courses.ContainsKey(subject) ? courses[subject]?.Teacher : null,
-                            Style = (Xamarin.Forms.Style)Device.Styles.BodyStyle
+                            Style = Device.Styles.BodyStyle
                         },
                         3,
                         1
@@ -195,7 +194,7 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
                         {
                             new Label {
                                 Text = subject,
-                                Style = (Xamarin.Forms.Style)Device.Styles.SubtitleStyle,
+                                Style = Device.Styles.SubtitleStyle,
                                 HorizontalOptions = LayoutOptions.Center
                             },
                             subjectGrid
@@ -207,8 +206,7 @@ Sollte sich dein Problem dadurch nicht beheben, schreib uns doch bitte eine Nach
                     {
                         Command = new Command(async () =>
                         {
-                            var page = new ChangeCoursePage(subject, cardView);
-                            await Navigation.PushPopupAsync(new CenterView(page, 16, 0).GetPopupPage());
+                            await Navigation.PushPopupAsync(new CenterView(new ChangeCoursePage(subject, cardView), 16, 0).GetPopupPage());
                         })
                     }
                 );

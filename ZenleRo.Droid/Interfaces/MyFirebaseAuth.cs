@@ -66,7 +66,7 @@ namespace ZenleRo.Droid.Interfaces
 
         public void SignInWithPhoneAuthCredential(PhoneAuthCredential phoneAuthCredential)
         {
-            FirebaseAuth.Instance.SignInWithCredential(phoneAuthCredential).AddOnCompleteListener((Android.Gms.Tasks.IOnCompleteListener)new OnCompleteListener());
+            FirebaseAuth.Instance.SignInWithCredential(phoneAuthCredential).AddOnCompleteListener(new OnCompleteListener());
         }
 
         public void UploadProfilePicture()
