@@ -13,7 +13,7 @@ namespace ZenleRo.Forms
 		public FavoritePage DetailPage;
 		/// <summary>
 		/// Holds the most recently constructed instance so the static UpdatePlugins can rebuild its
-		/// list; calling UpdatePlugins before any instance exists dereferences null.
+		/// list; before any instance exists UpdatePlugins does nothing, as the constructor builds it.
 		/// </summary>
 		static NavigationDrawerPage navigationDrawerPage;
 
@@ -260,7 +260,7 @@ namespace ZenleRo.Forms
 
 		public static void UpdatePlugins()
 		{
-			navigationDrawerPage.updatePlugins();
+			navigationDrawerPage?.updatePlugins();
 		}
 	}
 }
